@@ -392,7 +392,7 @@ namespace ParadoxTest
 
             var file = new ParadoxTable( strBaseDir, strtmp[0] );
 
-            if (strBaseDir[strBaseDir.Length - 1] != '\\') strBaseDir += "\\";
+            if (strBaseDir[strBaseDir.Length - 1] != Path.DirectorySeparatorChar) strBaseDir += Path.DirectorySeparatorChar;
 
             string mbPathFile = strBaseDir + strMBExt;
             InitiateLogclass("Log messages for ParadoxTest activated");
@@ -547,7 +547,7 @@ namespace ParadoxTest
 
         public static void InitiateLogclass(string strMessage)
         {
-            var path = Directory.GetCurrentDirectory() + "\\LogFile.txt";
+            var path = Path.Combine(Directory.GetCurrentDirectory(), "LogFile.txt");
             Logger.filePath = path;
             Logger.flush();
             Logger.log(strMessage);
