@@ -118,7 +118,7 @@ namespace ParadoxTest
 
             String strExtention = ".jpg";
 
-            ImageFormat lintExtention = ImageDetector.GetImageType(S2_11OneKiloByteBlock);
+            ImageFormat lintExtention = S2_11OneKiloByteBlock == null ? null : ImageDetector.GetImageType(S2_11OneKiloByteBlock);
             if (lintExtention != null)
             {
                 strExtention = "." + lintExtention.ToString();
@@ -387,7 +387,7 @@ namespace ParadoxTest
             }
 
             string strBaseDir = AppDomain.CurrentDomain.BaseDirectory;
-            string strMBExt = Database4.ToLower().Replace(".d", ".m");
+            string strMBExt = Database4.Split('.')[0] + ".mb";
              string[] strtmp = Database4.ToString().Split('.');
 
             var file = new ParadoxTable( strBaseDir, strtmp[0] );
@@ -453,7 +453,7 @@ namespace ParadoxTest
                             {
                                 strTekstTemp3 = string.Empty;
                                 TotalValBytes = 0;
-                                TmpStrAryLocGlo = ProcessBlobType((byte[])theValue, mbPathFile, iRecord, strFldName, out iMBblockType);
+                                TmpStrAryLocGlo = ProcessBlobType((byte[])theValue, mbPathFile, iRecord, strFldName, out iMBblockType) ?? new byte[0];
                                 TotalValBytes = Math.Min(25, TmpStrAryLocGlo.Length);
                                 strTekstTemp3 = BitConverter.ToString(TmpStrAryLocGlo, 0, TotalValBytes);
                                 strTekstTemp3 = strTekstTemp3.Replace('-', ' ');
@@ -463,7 +463,7 @@ namespace ParadoxTest
                             {
                                 strTekstTemp3 = string.Empty;
                                 TotalValBytes = 0;
-                                TmpStrAryLocGlo = ProcessBlobType((byte[])theValue, mbPathFile, iRecord, strFldName, out iMBblockType);
+                                TmpStrAryLocGlo = ProcessBlobType((byte[])theValue, mbPathFile, iRecord, strFldName, out iMBblockType) ?? new byte[0];
                                 TotalValBytes = Math.Min(25, TmpStrAryLocGlo.Length);
                                 strTekstTemp3 = BitConverter.ToString(TmpStrAryLocGlo, 0, TotalValBytes);
                                 strTekstTemp3 = strTekstTemp3.Replace('-', ' ');
@@ -498,7 +498,7 @@ namespace ParadoxTest
                                         break;
 
                                     case 3:
-                                        TmpStrAryLocGlo = ProcessType3Block(S2_11byte, (byte[])theValue, iPntrArrayBlokNr);
+                                        TmpStrAryLocGlo = ProcessType3Block(S2_11byte, (byte[])theValue, iPntrArrayBlokNr) ?? new byte[0];
                                         strTmpData = ConvertAndFilterBytesToChars(TmpStrAryLocGlo, TmpStrAryLocGlo.Length);
                                         strTmpData = " BlobType " + iMBblockType.ToString() + ", Blob Content: " + strTmpData;
                                         break;
@@ -528,7 +528,7 @@ namespace ParadoxTest
                     if (iBytesRead > 0)
                         strFullStrValue = "(first " + iBytesRead.ToString() + " bytes) " + strFullStrValue;
 
-                    if (strFullStrValue.Length == 0 && theValue.ToString().Length > 0) strFullStrValue = theValue.ToString(); // for all kind of bytes
+                    if (strFullStrValue.Length == 0 && theValue != null && theValue.ToString().Length > 0) strFullStrValue = theValue.ToString(); // for all kind of bytes
 
                     strHeadLine = "fldtype " + strFldType + strSpatieType + " | " + strFldName + strSpatieName + " | " + strFullStrValue;
                     Console.WriteLine("    {0} = {1}", file.FieldNames[fldNr], row.DataValues[fldNr]);

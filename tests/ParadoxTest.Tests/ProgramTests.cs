@@ -61,6 +61,23 @@ namespace ParadoxTest.Tests
             AssertImage("Recnr_1_Data_image.Png", 13125, new byte[] { 0x89, 0x50, 0x4E, 0x47 }, new byte[] { 0xAE, 0x42, 0x60, 0x82 });
         }
 
+        [Fact]
+        public void ReadsTheMbOfAMixedCaseNameAndRunsWithoutAnMb()
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(Path.Combine(baseDir, "artists.db"), Path.Combine(baseDir, "Painters.db"), true);
+            File.Copy(Path.Combine(baseDir, "artists.mb"), Path.Combine(baseDir, "Painters.mb"), true);
+            File.Copy(Path.Combine(baseDir, "artists.db"), Path.Combine(baseDir, "Sketches.db"), true);
+
+            RunMain("Painters.db");
+            Assert.Contains("Blob Content: Night Watch, oil on canvas.", File.ReadAllText("LogFile.txt"));
+            File.Delete("Recnr_1_Photo_image.Jpeg");
+
+            RunMain("Sketches.db"); // no Sketches.mb: the records are still listed, no image is saved
+            Assert.Contains("unable to proces Blob type: -1", File.ReadAllText("LogFile.txt"));
+            Assert.False(File.Exists("Recnr_1_Photo_image.Jpeg"));
+        }
+
         // the image must hold the bytes of the fixture's big.jpg / big.png: its length, first and last bytes
         private static void AssertImage(string fileName, int length, byte[] head, byte[] tail)
         {
