@@ -14,8 +14,6 @@ namespace ParadoxTest
     {
         private static byte[] ProcessGraphicBlobType(byte[] S2_11byte, string mbPathFile, int recnr, string strFldName, out int iMBblockType)
         {
-            string Tmpstr = BitConverter.ToString(S2_11byte);
-            Tmpstr = Tmpstr.Replace('-', ' ');  // voorbeeld; 3A 00 20 00 00 00 08 00 13 00 00 00 
             iMBblockType = -1;
             byte[] OneKiloByteBlock = null;
 
@@ -67,8 +65,6 @@ namespace ParadoxTest
         }
         private static byte[] ProcessBlobType(byte[] GraphicBLobArray, string mbPathFile, int recnr, string strFldName, out int iMBblockType)
         {
-            string Tmpstr = BitConverter.ToString(GraphicBLobArray);
-            Tmpstr = Tmpstr.Replace('-', ' ');  // voorbeeld; 3A 00 20 00 00 00 08 00 13 00 00 00 
             iMBblockType = -1;
             int extraoffset = 0;
 
@@ -114,7 +110,7 @@ namespace ParadoxTest
             // a normal offset repair
             long locOffSet = OffsetType2 + extraoffset;
 
-            S2_11OneKiloByteBlock = (byte[])ReadFromMBFile(mbPathFile, locOffSet, LogRecLen);
+            S2_11OneKiloByteBlock = ReadFromMBFile(mbPathFile, locOffSet, LogRecLen);
 
             String strExtention = ".jpg";
 
@@ -137,17 +133,7 @@ namespace ParadoxTest
 
         private static byte[] ProcessType2Block(byte[] bytebuffer, byte[] S2_11byte)
         {
-            string TmpS2_11 = BitConverter.ToString(S2_11byte);
-            TmpS2_11 = TmpS2_11.Replace('-', ' ');  // voorbeeld; 3A 00 20 00 00 00 08 00 13 00 00 00 
-
-            byte bFirst = bytebuffer[0];
-            byte Type1 = S2_11byte[3];
-            byte Type2 = S2_11byte[2];
-            byte xtra1 = S2_11byte[5];
-            byte xtra2 = S2_11byte[6];
-            byte bType = bytebuffer[1];
-
-            long NrOfBytesToRead = new byte();
+            long NrOfBytesToRead;
             byte[] bytebytesToRead = new byte[4];
 
             System.Array.Copy(bytebuffer, 3, bytebytesToRead, 0, 4);
@@ -200,12 +186,8 @@ namespace ParadoxTest
             if (OneKiloByteBlock.Length == 0) return null;
 
             // 0x2b  => [01] 2b  | [03] 00 00 | [04] 00 00 05 | Local Offset to start in memo block |len]00 21
-            byte bBlokNr = ElevenDBPtrArray[1];
-            byte Type1 = ElevenDBPtrArray[3];
-            byte Type2 = ElevenDBPtrArray[2];  // [06]
             int Lengte = ElevenDBPtrArray[5] + 256 * ElevenDBPtrArray[6];
             int LocalOffsetMBArray = 16 * PntrArray[1]; // <-- find pointer; type internal pointer
-            byte DBArrayIndex = PntrArray[2];           //  1 2 3
 
             byte[] S2_11ArrayBytes = new byte[Lengte];
             Array.Copy(OneKiloByteBlock, LocalOffsetMBArray, S2_11ArrayBytes, 0, S2_11ArrayBytes.Length);
@@ -219,10 +201,6 @@ namespace ParadoxTest
 
             int iBlokNr = MemoBLobArray[1];
             int localArraycount = 0;
-            byte Type1 = MemoBLobArray[3];
-            byte Type2 = MemoBLobArray[2];
-            byte mainVarFLD1 = MemoBLobArray[5];
-            byte mainVarFLD2 = MemoBLobArray[6];
 
             // maak lijsten aan
             int iSizeInArray = 336;
@@ -320,7 +298,6 @@ namespace ParadoxTest
             // Read from memoblob offset List :
             iPntrArrayBlokNr = S2_11byte[1];
             long OffsetType2 = +S2_11byte[3] + 256 * S2_11byte[2]; // was reversed for string presentation
-            byte xtra2 = S2_11byte[6];
 
             int NrOfBytesToRead = 4096; // gebruik blockgroottte altijd van 4 kilobyte
             ByteBlock = ReadFromMBFile(mbPathFile, OffsetType2, NrOfBytesToRead);
@@ -416,7 +393,6 @@ namespace ParadoxTest
             {
                 int iMBblockType = -1;
                 String strLogMessage = string.Empty;
-                byte[] Result_All_Bytes = null;
 
                 int TotalValBytes = 0;
                 int iBytesRead = 0;
@@ -437,7 +413,6 @@ namespace ParadoxTest
                     string strFullStrValue = string.Empty;
                     string strHeadLine = string.Empty;
                     string strTmpData = string.Empty;
-                    string strSpatieFldVDataFld = string.Empty;
 
                     byte[] TmpStrAryLocGlo = null;
                     byte[] bTmpArr;
