@@ -352,7 +352,7 @@ namespace ParadoxTest
         /// <param name="args"></param>
         static void Main(string[] args)
         {
-            string Database4 = string.Empty;
+            string strTableFile = string.Empty;
             if (args.Length == 0)
             {
                 Console.WriteLine("Intended use e.g.: ParadoxText gdpprs.db");
@@ -360,12 +360,12 @@ namespace ParadoxTest
             }
             else
             {
-                Database4 = args[0];
+                strTableFile = args[0];
             }
 
             string strBaseDir = AppDomain.CurrentDomain.BaseDirectory;
-            string strMBExt = Database4.Split('.')[0] + ".mb";
-             string[] strtmp = Database4.ToString().Split('.');
+            string strMBExt = strTableFile.Split('.')[0] + ".mb";
+             string[] strtmp = strTableFile.Split('.');
 
             var file = new ParadoxTable( strBaseDir, strtmp[0] );
 
@@ -374,7 +374,7 @@ namespace ParadoxTest
             string mbPathFile = strBaseDir + strMBExt;
             InitiateLogclass("Log messages for ParadoxTest activated");
 
-            Logger.log("ParadoxTest program started with " + Database4.ToString());
+            Logger.log("ParadoxTest program started with " + strTableFile);
             Logger.log(" ");
             Logger.log("sequential read all records from start");
             Logger.log(" ");
@@ -382,10 +382,10 @@ namespace ParadoxTest
             Console.WriteLine("Test 1: sequential read all records from start");
             Console.WriteLine("==========================================================");
 
-            var filename = strBaseDir + Database4;
+            var filename = strBaseDir + strTableFile;
             ParadoxFile fileInt = new ParadoxFile(filename);
 
-            byte[] S2_11byte;
+            byte[] ByteBlock;
 
             // run through all records of the paradox file 
             int iRecord = 1;
@@ -446,9 +446,9 @@ namespace ParadoxTest
                             }
                             else if (strFldType == "MemoBLOb")
                             {
-                                S2_11byte = null;
+                                ByteBlock = null;
                                 int iPntrArrayBlokNr = -1;
-                                iMBblockType = DetectMBBlockType((byte[])theValue, mbPathFile, out S2_11byte, out iPntrArrayBlokNr);
+                                iMBblockType = DetectMBBlockType((byte[])theValue, mbPathFile, out ByteBlock, out iPntrArrayBlokNr);
 
                                 // 337|0x0154|Sort Index || MB-2d=288(drie blokken) || 2063|0x080f
                                 // 338|0x0155|Sort Sleutel || MB-2b=43(drie blokken) || 2129|0x0851
@@ -467,13 +467,13 @@ namespace ParadoxTest
                                         Logger.log("Sorry folks, Blob type 4 is not processed");
                                         break;
                                     case 2: // 2b - 63L / 2d - 228 - normal memoIt normal, // also graphic types = normal graphic building block
-                                        TmpStrAryLocGlo = ProcessType2Block(S2_11byte, (byte[])theValue);
+                                        TmpStrAryLocGlo = ProcessType2Block(ByteBlock, (byte[])theValue);
                                         strTmpData = ConvertAndFilterBytesToChars(TmpStrAryLocGlo, TmpStrAryLocGlo.Length);
                                         strTmpData = " BlobType " + iMBblockType.ToString() + ", Blob Content: " + strTmpData;
                                         break;
 
                                     case 3:
-                                        TmpStrAryLocGlo = ProcessType3Block(S2_11byte, (byte[])theValue, iPntrArrayBlokNr) ?? new byte[0];
+                                        TmpStrAryLocGlo = ProcessType3Block(ByteBlock, (byte[])theValue, iPntrArrayBlokNr) ?? new byte[0];
                                         strTmpData = ConvertAndFilterBytesToChars(TmpStrAryLocGlo, TmpStrAryLocGlo.Length);
                                         strTmpData = " BlobType " + iMBblockType.ToString() + ", Blob Content: " + strTmpData;
                                         break;
