@@ -12,14 +12,14 @@ namespace ParadoxTest
 {
     class Program
     {
-        private static byte[] ProcessGraphicBlobType(byte[] S2_11byte, string mbPathFile, int recnr, string strFldName, out int iMBblockType)
+        private static byte[] ProcessGraphicBlobType(byte[] BlobPointer, string mbPathFile, int recnr, string strFldName, out int iMBblockType)
         {
             iMBblockType = -1;
             byte[] OneKiloByteBlock = null;
 
             // Blobs of sizes 0x0013 = 19 bytes, e.g. 3A 00 20 00 00 00 08 00 13 00 00 00
-            long OffsetType2 = +S2_11byte[3] + 256 * S2_11byte[2];
-            byte BlobType = S2_11byte[1];
+            long OffsetType2 = +BlobPointer[3] + 256 * BlobPointer[2];
+            byte BlobType = BlobPointer[1];
             int NrOfBytesToRead;
             byte[] bytebuffer;
 
@@ -28,14 +28,14 @@ namespace ParadoxTest
                 iMBblockType = 2;
                 NrOfBytesToRead = 4096;
                 bytebuffer = ReadFromMBFile(mbPathFile, OffsetType2, NrOfBytesToRead);
-                OneKiloByteBlock = ProcessType2Block(bytebuffer, S2_11byte);
+                OneKiloByteBlock = ProcessType2Block(bytebuffer, BlobPointer);
             }
             else
             {
                 iMBblockType = 3;
             }
 
-            int GraphicLength = S2_11byte[5] + 256 * S2_11byte[6];
+            int GraphicLength = BlobPointer[5] + 256 * BlobPointer[6];
             OneKiloByteBlock = ReadFromMBFile(mbPathFile, OffsetType2, GraphicLength);
 
             string strPathfile = "Recnr_" + recnr.ToString() + "_" + strFldName + "_image.jpg";
@@ -105,33 +105,33 @@ namespace ParadoxTest
             int LogRecLen;
             LogRecLen = GraphicBLobArray[5] + 256 * GraphicBLobArray[6];
 
-            byte[] S2_11OneKiloByteBlock = null;
+            byte[] BlobBytes = null;
 
             // a normal offset repair
             long locOffSet = OffsetType2 + extraoffset;
 
-            S2_11OneKiloByteBlock = ReadFromMBFile(mbPathFile, locOffSet, LogRecLen);
+            BlobBytes = ReadFromMBFile(mbPathFile, locOffSet, LogRecLen);
 
             String strExtention = ".jpg";
 
-            ImageFormat lintExtention = S2_11OneKiloByteBlock == null ? null : ImageDetector.GetImageType(S2_11OneKiloByteBlock);
+            ImageFormat lintExtention = BlobBytes == null ? null : ImageDetector.GetImageType(BlobBytes);
             if (lintExtention != null)
             {
                 strExtention = "." + lintExtention.ToString();
                 string strPathfile = "Recnr_" + recnr.ToString() + "_" + strFldName + "_image" + strExtention;
 
-                File.WriteAllBytes(strPathfile, S2_11OneKiloByteBlock);
+                File.WriteAllBytes(strPathfile, BlobBytes);
             }
 
-            if (S2_11OneKiloByteBlock == null)
+            if (BlobBytes == null)
             {
                 iMBblockType = -1;
             }
 
-            return S2_11OneKiloByteBlock;
+            return BlobBytes;
         }
 
-        private static byte[] ProcessType2Block(byte[] bytebuffer, byte[] S2_11byte)
+        private static byte[] ProcessType2Block(byte[] bytebuffer, byte[] BlobPointer)
         {
             long NrOfBytesToRead;
             byte[] bytebytesToRead = new byte[4];
@@ -154,12 +154,12 @@ namespace ParadoxTest
             return OneKiloByteBlock;
         }
 
-        private static byte[] ProcessType3Block(byte[] ByteBlock, byte[] S2_11byte, int iPntrArrayBlokNr)
+        private static byte[] ProcessType3Block(byte[] ByteBlock, byte[] BlobPointer, int iPntrArrayBlokNr)
         {
             byte[] OneKiloByteBlock = null;
 
             // Parse Pntrarray zone door for elke memoblockarray van tabel te zoeken
-            V3PntrArray ptrArr = VerzamelV3PntrArrays(ByteBlock, S2_11byte);
+            V3PntrArray ptrArr = VerzamelV3PntrArrays(ByteBlock, BlobPointer);
 
             if (ptrArr != null)
             {
@@ -169,7 +169,7 @@ namespace ParadoxTest
 
                     if (tmpArr != null)
                     {
-                        OneKiloByteBlock = HaalBijBehorendeGegevensUitOneKiloByteBlock(S2_11byte, ByteBlock, tmpArr);
+                        OneKiloByteBlock = HaalBijBehorendeGegevensUitOneKiloByteBlock(BlobPointer, ByteBlock, tmpArr);
                     }
                     else
                     {
@@ -189,10 +189,10 @@ namespace ParadoxTest
             int Lengte = ElevenDBPtrArray[5] + 256 * ElevenDBPtrArray[6];
             int LocalOffsetMBArray = 16 * PntrArray[1]; // <-- find pointer; type internal pointer
 
-            byte[] S2_11ArrayBytes = new byte[Lengte];
-            Array.Copy(OneKiloByteBlock, LocalOffsetMBArray, S2_11ArrayBytes, 0, S2_11ArrayBytes.Length);
+            byte[] BlobBytes = new byte[Lengte];
+            Array.Copy(OneKiloByteBlock, LocalOffsetMBArray, BlobBytes, 0, BlobBytes.Length);
 
-            return S2_11ArrayBytes;
+            return BlobBytes;
         }
 
         private static V3PntrArray VerzamelV3PntrArrays(byte[] OneKiloByteBlock, byte[] MemoBLobArray)
@@ -284,7 +284,7 @@ namespace ParadoxTest
             return strRetVal;
         }
 
-        private static int DetectMBBlockType(byte[] S2_11byte, string mbPathFile, out byte[] ByteBlock, out int iPntrArrayBlokNr)
+        private static int DetectMBBlockType(byte[] BlobPointer, string mbPathFile, out byte[] ByteBlock, out int iPntrArrayBlokNr)
         {
             int iMBblockType = -1;
             ByteBlock = null;
@@ -296,8 +296,8 @@ namespace ParadoxTest
             }
 
             // Read from memoblob offset List :
-            iPntrArrayBlokNr = S2_11byte[1];
-            long OffsetType2 = +S2_11byte[3] + 256 * S2_11byte[2]; // was reversed for string presentation
+            iPntrArrayBlokNr = BlobPointer[1];
+            long OffsetType2 = +BlobPointer[3] + 256 * BlobPointer[2]; // was reversed for string presentation
 
             int NrOfBytesToRead = 4096; // gebruik blockgroottte altijd van 4 kilobyte
             ByteBlock = ReadFromMBFile(mbPathFile, OffsetType2, NrOfBytesToRead);
